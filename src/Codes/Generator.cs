@@ -39,7 +39,7 @@ namespace dxfQR.Codes
 
         /// <summary>
         /// The text is encoded as UTF-8 so that non-ASCII text comes back whole. A width of 0 gives
-        /// one pixel a module.
+        /// the smallest symbol, one pixel a module.
         /// </summary>
         private static QrCodeEncodingOptions Options(QR_Config qr_config, int width)
         {

@@ -373,17 +373,19 @@ namespace dxfQR
                                 else
                                 {
                                     Console.WriteLine("Create Start");
-                                    // The handler is added again each time -create appears, so a
-                                    // second -create prints each progress line twice.
-                                    Generator.OnProgress += (int max, int progress_val, bool isFinish) =>
+                                    // The handler is removed after the run, so a second -create
+                                    // prints each progress line once.
+                                    Action<int, int, bool> on_progress = (int max, int progress_val, bool isFinish) =>
                                     {
                                         Console.WriteLine((isFinish ? "Complete! " : "Creating... ") + progress_val.ToString() + "/" + max.ToString());
                                     };
+                                    Generator.OnProgress += on_progress;
                                     // Passing null for an output tells CreateQR to skip it. This
                                     // relies on the flags, not on whether a file path was set.
                                     Outputs_Image outputs_image_val = iswin ? outputs_image : null;
                                     Outputs_DXF outputs_dxf_val = isdxf ? outputs_dxf : null;
-                                    Generator.CreateQR(qr_config, outputs_image_val, outputs_dxf_val);
+                                    try { Generator.CreateQR(qr_config, outputs_image_val, outputs_dxf_val); }
+                                    finally { Generator.OnProgress -= on_progress; }
                                 }
                             }
                             break;

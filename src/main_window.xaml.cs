@@ -136,7 +136,8 @@ namespace dxfQR
         }
 
         /// <summary>
-        /// Works before a version or level is picked: missing selections are stored as 0 and "".
+        /// Works before a version, level or cell type is picked: missing selections are stored as
+        /// 0, "" and solid.
         /// </summary>
         private SaveData CreateSaveData()
         {
@@ -158,7 +159,7 @@ namespace dxfQR
                 outputs_dxf_enable = outputs_dxf_enable_checkbox.IsChecked.Value,
                 outputs_dxf_width = outputs_dxf_width_textbox.Text,
                 outputs_dxf_units = outputs_dxf_units_textbox.Text,
-                outputs_dxf_cell_type = (Outputs_DXF.CellType)outputs_dxf_celltype_combobox.SelectedItem,
+                outputs_dxf_cell_type = outputs_dxf_celltype_combobox.SelectedItem as Outputs_DXF.CellType? ?? Outputs_DXF.CellType.solid,
                 outputs_dxf_file = Path.Combine(outputs_dxf_directory_textbox.Text, outputs_dxf_filename_textbox.Text),
             };
         }
@@ -358,7 +359,7 @@ namespace dxfQR
 
                 // IsClosing separates closes made by this code (completion, failure) from the user
                 // closing the window. Only a user close asks about cancelling and calls
-                // Generator.Cancel.
+                // Generator.Cancel; answering No keeps the window open.
                 progress.Closing += (object obj, System.ComponentModel.CancelEventArgs args) =>
                 {
                     if (progress.IsClosing == false)
@@ -368,6 +369,10 @@ namespace dxfQR
                             Generator.Cancel();
                             progress.IsClosing = true;
                         }
+                        else
+                        {
+                            args.Cancel = true;
+                        }
                     }
                 };
 
@@ -376,7 +381,8 @@ namespace dxfQR
                 // Progress is raised from the worker thread, so UI changes go through the
                 // dispatcher. The lambda is async, so Invoke returns at the await, and the
                 // one-second "Complete!" pause does not block the worker.
-                Generator.OnProgress += (int max, int val, bool isFinish) =>
+                // Removed again once the run ends, so the next Create does not drive this window.
+                Action<int, int, bool> on_progress = (int max, int val, bool isFinish) =>
                 {
                     this.Dispatcher.Invoke(async () =>
                     {
@@ -391,6 +397,7 @@ namespace dxfQR
                         }
                     });
                 };
+                Generator.OnProgress += on_progress;
 
                 // Blocks further edits and a second Create while generating. The owned progress
                 // window stays usable.
@@ -410,6 +417,7 @@ namespace dxfQR
                         // which shows it.
                         this.Dispatcher.Invoke(() =>
                         {
+                            Generator.OnProgress -= on_progress;
                             this.IsEnabled = true;
                             progress.IsClosing = true;
                             progress.Close();
@@ -418,6 +426,7 @@ namespace dxfQR
                     }
                 });
 
+                Generator.OnProgress -= on_progress;
                 this.IsEnabled = true;
             }
             catch (Exception ex)

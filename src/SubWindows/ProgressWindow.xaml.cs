@@ -21,10 +21,8 @@ namespace dxfQR.SubWindows
             {
                 progress_bar.Value = value;
 
-                string message_temp = Message;
-
-                double per = (double)progress_bar.Value / (double)progress_bar.Maximum * 100;
-                message_textblock.Text = message_temp + "  " + per.ToString("0.0") + " %";
+                double per = progress_bar.Value / progress_bar.Maximum * 100;
+                message_textblock.Text = Message + "  " + per.ToString("0.0") + " %";
             }
         }
 

@@ -36,9 +36,9 @@ namespace dxfQR
             Outputs_Image outputs_image = new Outputs_Image();
             Outputs_DXF outputs_dxf = new Outputs_DXF();
             // All three flags share one rule: true only when the command line is empty.
-            bool iswin = e.Args.Length == 0, isdxf = e.Args.Length == 0, iswindow = e.Args.Length == 0;
+            bool isimage = e.Args.Length == 0, isdxf = e.Args.Length == 0, iswindow = e.Args.Length == 0;
             string load_file = null, param = null;
-            var lines = e.Args;
+            var args = e.Args;
             // Starts the output on a new line so it doesn't run into the shell prompt that the
             // attached console has already printed.
             Console.WriteLine();
@@ -46,13 +46,13 @@ namespace dxfQR
             {
                 // Switches that take a value consume the next argument by advancing i. A value
                 // that looks like a switch is therefore taken as the value, not run as a command.
-                for (int i = 0; i < lines.Length; i++)
+                for (int i = 0; i < args.Length; i++)
                 {
-                    param = lines[i];
+                    param = args[i];
                     string s = null;
                     // When a switch is the last argument, its value becomes "" instead of reading
                     // past the end of the array.
-                    int end_element = lines.Length - 1;
+                    int end_element = args.Length - 1;
                     switch (param)
                     {
                         case "-v":
@@ -72,7 +72,7 @@ namespace dxfQR
                             break;
                         case "-config_qr_version":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("QR code version. (1 - 40)");
@@ -92,7 +92,7 @@ namespace dxfQR
                             break;
                         case "-config_qr_error_correction_level":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("QR code error correction level. (L, M, Q, H)");
@@ -130,7 +130,7 @@ namespace dxfQR
                             break;
                         case "-config_qr_text":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("QR text data.");
@@ -145,29 +145,29 @@ namespace dxfQR
                             break;
                         case "-outputs_image_enable":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("If true, output QR image.");
                                 }
                                 else if (s == "true")
                                 {
-                                    iswin = true;
+                                    isimage = true;
                                     Console.WriteLine("Outputs Image : Enable");
                                 }
                                 else if (s == "false")
                                 {
-                                    iswin = false;
+                                    isimage = false;
                                     Console.WriteLine("Outputs Image : Disable");
                                 }
                                 // Stored even when the value was neither "true" nor "false", so
                                 // initc keeps the unchanged flag.
-                                initc.outputs_image_enable = iswin;
+                                initc.outputs_image_enable = isimage;
                             }
                             break;
                         case "-outputs_image_width":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("QR image width.");
@@ -184,7 +184,7 @@ namespace dxfQR
                             break;
                         case "-outputs_image_file_path":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("Output image file path.");
@@ -199,7 +199,7 @@ namespace dxfQR
                             break;
                         case "-outputs_dxf_enable":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("If true, output QR dxf.");
@@ -221,7 +221,7 @@ namespace dxfQR
                             break;
                         case "-outputs_dxf_width":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("QR dxf width.");
@@ -236,7 +236,7 @@ namespace dxfQR
                             break;
                         case "-outputs_dxf_units":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("QR dxf units. (Example 1Block = 1x1)");
@@ -251,7 +251,7 @@ namespace dxfQR
                             break;
                         case "-outputs_dxf_cell_type":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("QR dxf cell type.");
@@ -268,7 +268,7 @@ namespace dxfQR
                             break;
                         case "-outputs_dxf_file_path":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("Output dxf file path.");
@@ -283,7 +283,7 @@ namespace dxfQR
                             break;
                         case "-load_settings":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("Load setting file.");
@@ -302,7 +302,7 @@ namespace dxfQR
                                     qr_config.version = qr_Version.version;
                                     qr_config.error_correction_level = EC_Level.EC_Level();
                                     qr_config.text = initc.qr_config_input_text;
-                                    iswin = initc.outputs_image_enable;
+                                    isimage = initc.outputs_image_enable;
                                     // A missing or unparsable width in the file becomes 0 instead
                                     // of throwing, unlike the direct switches. For example, "abc"
                                     // gives width 0.
@@ -320,7 +320,7 @@ namespace dxfQR
                                     Console.WriteLine("QR Version : " + qr_config.version.ToString());
                                     Console.WriteLine("QR ErrorCorrectionLevel : " + EC_Level.name);
                                     Console.WriteLine("QR TextData : " + qr_config.text);
-                                    Console.WriteLine("Outputs Image Enable : " + iswin.ToString());
+                                    Console.WriteLine("Outputs Image Enable : " + isimage.ToString());
                                     Console.WriteLine("Outputs Image Width : " + outputs_image.width.ToString());
                                     Console.WriteLine("Outputs Image File : " + outputs_image.file);
                                     Console.WriteLine("Outputs DXF Enable : " + isdxf.ToString());
@@ -333,7 +333,7 @@ namespace dxfQR
                             break;
                         case "-save_settings":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("Save setting file.");
@@ -364,7 +364,7 @@ namespace dxfQR
                                 // Peeks at the next argument instead of consuming it, because
                                 // -create takes no value. Only when that argument is a help switch
                                 // is it skipped.
-                                s = (i < end_element) ? lines[i + 1] : "";
+                                s = (i < end_element) ? args[i + 1] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     ++i;
@@ -382,7 +382,7 @@ namespace dxfQR
                                     Generator.OnProgress += on_progress;
                                     // Passing null for an output tells CreateQR to skip it. This
                                     // relies on the flags, not on whether a file path was set.
-                                    Outputs_Image outputs_image_val = iswin ? outputs_image : null;
+                                    Outputs_Image outputs_image_val = isimage ? outputs_image : null;
                                     Outputs_DXF outputs_dxf_val = isdxf ? outputs_dxf : null;
                                     try { Generator.CreateQR(qr_config, outputs_image_val, outputs_dxf_val); }
                                     finally { Generator.OnProgress -= on_progress; }
@@ -391,7 +391,7 @@ namespace dxfQR
                             break;
                         case "-app_window_enable":
                             {
-                                s = (i < end_element) ? lines[++i] : "";
+                                s = (i < end_element) ? args[++i] : "";
                                 if (s == "-h" || s == "-help")
                                 {
                                     Console.WriteLine("If true, open window.");
